@@ -105,6 +105,11 @@ namespace GenICE_Manager_Downloader
 
         }
 
+        private void b_Cancel_Click(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+        }
+
         private void Window_GiveFeedback(object sender, GiveFeedbackEventArgs e)
         {
 
