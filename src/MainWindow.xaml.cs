@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Net;
 using System.IO;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -23,22 +24,29 @@ namespace GenICE_Manager_Downloader
             InitializeComponent();
         }
 
-        public void update_check()
+        public async Task update_check()
         {
             //update server 정보 확인. 
 
             //URL주소로 바로 불러오기. 
             string URL_Latest = "https://updates.example:4438/resources/data/gallenia_support/genice/LATEST.txt";
             var webClient = new WebClient();
-            var readerLatest = new StreamReader(webClient.OpenRead(URL_Latest));
-            string str = readerLatest.ReadLine();
-            t_server.Text = str;
+            try
+            {
+                var readerLatest = new StreamReader(await webClient.OpenReadTaskAsync(URL_Latest));
+                string str = await readerLatest.ReadLineAsync();
+                t_server.Text = str;
+            }
+            catch (Exception e)
+            {
+                MessageBox.Show(e.Message, e.GetType().FullName);
+            }
 
 
         }
-        private void Window_Loaded(object sender, RoutedEventArgs e)
+        private async void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            update_check();
+            await update_check();
             Download();
 
         }
@@ -95,6 +103,15 @@ namespace GenICE_Manager_Downloader
         }
         private void fileDownloadCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            if (e.Cancelled)
+            {
+                return;
+            }
+            if (e.Error != null)
+            {
+                MessageBox.Show(e.Error.Message, e.Error.GetType().FullName);
+                return;
+            }
             string folderPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             System.Diagnostics.Process.Start(folderPath + "\\gallenia\\mysetup.exe");
             System.Diagnostics.Process.GetCurrentProcess().Kill();
