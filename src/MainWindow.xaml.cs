@@ -90,7 +90,7 @@ namespace GenICE_Manager_Downloader
             {
                 this.Dispatcher.Invoke(new Action(() =>
                 {
-                    pb_down.Maximum = (int)e.TotalBytesToReceive;
+                    pb_down.Maximum = e.TotalBytesToReceive;
                 }));
 
                 setBaseSize = true;
@@ -98,7 +98,7 @@ namespace GenICE_Manager_Downloader
 
             this.Dispatcher.Invoke(new Action(() =>
             {
-                pb_down.Value = (int)e.BytesReceived;
+                pb_down.Value = e.BytesReceived;
             }));
         }
         private void fileDownloadCompleted(object sender, AsyncCompletedEventArgs e)
