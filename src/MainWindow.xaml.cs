@@ -34,8 +34,7 @@ namespace GenICE_Manager_Downloader
             try
             {
                 var readerLatest = new StreamReader(await webClient.OpenReadTaskAsync(URL_Latest));
-                string str = await readerLatest.ReadLineAsync();
-                t_server.Text = str;
+                t_server.Text = await readerLatest.ReadLineAsync();
             }
             catch (Exception e)
             {
